@@ -5,5 +5,9 @@ namespace DiscoveryApp {
     /// App
     /// </summary>
     public partial class App : System.Windows.Application {
+
+        public App() {
+            LibZ.Injected.LibZInitializer.Initialize();
+        }
     }
 }

@@ -18,12 +18,6 @@ namespace DiscoveryApp
     /// </summary>
     class CooperateFilter
     {
-        /// <summary>
-        /// Static initializers run in declaration order, so this one takes whatever
-        /// ID_BRITERO_BRAND holds at the moment it runs. When the value ends up null or empty,
-        /// vendor filtering is off and the "Internal" name and default icon are used.
-        /// </summary>
-        private static readonly string m_strFilterVKey = ID_BRITERO_BRAND;
         private IniFile m_iniCtrl;
         /// <summary>
         /// These lists and the series map are static, so every instance shares them. Each
@@ -136,6 +130,13 @@ namespace DiscoveryApp
         /// </summary>
         public static readonly string ID_BRITERO_GENERIC        = "5000";
         public static readonly string ID_BRITERO_BRAND          = "5001";
+
+        /// <summary>
+        /// Static initializers run in declaration order, so this one stands below
+        /// ID_BRITERO_BRAND, whose value it takes. When the key is null or empty, vendor filtering
+        /// is off and the "Internal" name and default icon are used.
+        /// </summary>
+        private static readonly string m_strFilterVKey = ID_BRITERO_BRAND;
 
         public static readonly BitmapImage ICON_BRITERO         = new BitmapImage(new Uri("pack://application:,,,/Icon/Discovery.ico"));
         public static readonly BitmapImage ICON_BRARERIO      = new BitmapImage(new Uri("pack://application:,,,/Icon/Brarerio.ico"));

@@ -23,7 +23,7 @@ namespace DiscoveryApp
 
         private string m_strTitle = "Discovery App";
 
-        private ImageSource m_imgIcon = CooperateFilter.ICON_CYP;
+        private ImageSource m_imgIcon = CooperateFilter.ICON_BRITERO;
 
         private ObservableCollection<BriefViewModel> m_obcModelCollection = new ObservableCollection<BriefViewModel>();
 

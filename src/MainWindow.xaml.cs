@@ -44,6 +44,7 @@ namespace DiscoveryApp
             {
                 return;
             }
+            m_strCurMessage = message;
 
             MessageBox.Show(this, message, "Warning", MessageBoxButton.OK, MessageBoxImage.Hand);
 

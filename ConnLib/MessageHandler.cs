@@ -1,0 +1,6 @@
+using System;
+
+namespace ConnLib
+{
+    public delegate void MessageHandler(object sender, String message);
+}
