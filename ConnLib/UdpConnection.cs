@@ -95,12 +95,9 @@ namespace ConnLib
                 }
                 catch (Exception ex)
                 {
-                    // Closing the socket ends a pending receive with an exception, which is no
-                    // failure.
-                    if (!m_bClosed)
-                    {
-                        RaiseError(ex.Message);
-                    }
+                    // Closing the socket ends a pending receive with an exception, which
+                    // RaiseError passes over once closed.
+                    RaiseError(ex.Message);
                     return;
                 }
             }
