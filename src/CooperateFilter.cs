@@ -323,9 +323,9 @@ namespace DiscoveryApp
                     continue;
                 }
                 PrintLog.Log("v={0}, p{1}={2}", section, i, strPKeyStr);
-                // Dictionary.Add throws on a PID listed under two series, which aborts loading of
-                // all remaining keys.
-                m_dicSeriesMapping.Add(strPKeyStr, series);
+                // The map is static, so a later construction sets the same keys again; a PID listed
+                // under two series takes the last one.
+                m_dicSeriesMapping[strPKeyStr] = series;
             }
         }
 

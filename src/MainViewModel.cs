@@ -169,6 +169,12 @@ namespace DiscoveryApp
             })
             .ContinueWith(antecedent =>
             {
+                if (antecedent.IsFaulted)
+                {
+                    OnErrorOccurred(m_oModel, antecedent.Exception.InnerException.Message);
+                    return;
+                }
+
                 this.RefreshCommand.Execute(null);
             });
         }
