@@ -12,15 +12,13 @@ namespace DiscoveryApp
         /// </summary>
         public static string ConvertToHexString(string text)
         {
-            byte[] array = Encoding.Default.GetBytes(text);
-            string text2 = string.Empty;
-            byte[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            byte[] bytes = Encoding.Default.GetBytes(text);
+            string hexString = string.Empty;
+            for (int i = 0; i < bytes.Length; i++)
             {
-                byte b = array2[i];
-                text2 += string.Format("{0:X2} ", b);
+                hexString += string.Format("{0:X2} ", bytes[i]);
             }
-            return text2;
+            return hexString;
         }
 
         public static string ConvertFromHexString(string text)
