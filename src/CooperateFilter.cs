@@ -224,9 +224,9 @@ namespace DiscoveryApp
                 //
                 // get and set the series and pid mapping
                 //
-                foreach (PRODUCT_SERIES pserise in Enum.GetValues(typeof(PRODUCT_SERIES)))
+                foreach (PRODUCT_SERIES series in Enum.GetValues(typeof(PRODUCT_SERIES)))
                 {
-                    LoadSeriesKeys(pserise);
+                    LoadSeriesKeys(series);
                 }
 
                 //
@@ -265,7 +265,7 @@ namespace DiscoveryApp
             {
                 return;
             }
-            strPKeyCnt = Common.SplitString(strPKeyCnt, ',').First<string>();
+            strPKeyCnt = Common.SplitString(strPKeyCnt, ',').First();
             // A CNT value that is not a number throws here. The exception ends the whole load in
             // the caller's catch.
             for (uint i = 1; i <= Convert.ToUInt32(strPKeyCnt); ++i)
@@ -291,7 +291,7 @@ namespace DiscoveryApp
             {
                 return;
             }
-            strNKeyCnt = Common.SplitString(strNKeyCnt, ',').Last<string>();
+            strNKeyCnt = Common.SplitString(strNKeyCnt, ',').Last();
             for (uint i = 1; i <= Convert.ToUInt32(strNKeyCnt); ++i)
             {
                 string strNKeyKey = string.Format("PNAME{0}", i);
