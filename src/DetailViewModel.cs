@@ -433,7 +433,7 @@ namespace DiscoveryApp
             }
         }
 
-        #endregion Proterties
+        #endregion Properties
 
         #region Constructors
 

@@ -33,7 +33,7 @@ namespace DiscoveryApp
 
         #endregion Constructors
 
-        #region Event Hnadlers
+        #region Event Handlers
 
         /// <summary>
         /// Any shown error is treated as fatal: after the box the window closes.
